@@ -155,13 +155,13 @@ public class AllyAbility : PassiveAbility
 
     public void SetAlly(Animal animal)
     {
-        BotManager.Instance.bots.Remove(animal as Bot);
+        BotManager.Instance.bots.Remove(this.animal as Bot);
 		if (BecameAlly != null)
 			BecameAlly (this);
 		peacefulAbility.AddDeactivator (this);
         isAlly = true;
         ally = animal;
-		animal.side = Animal.Side.Ally;
+		this.animal.side = Animal.Side.Ally;
         pathFindAbility.target = ally.transform;
 		triggerCollider.itemCheckers.Add(this);
     }

@@ -32,6 +32,13 @@ public class FeedChildAbility: ActiveAbility {
 		}
 	}
 
+	public override void Act() {
+		base.Act();
+		if (grabAbility.foodInMouth != null) {
+			Fed();
+		}
+	}
+
 	private void OnChildsBorn() {
 		// childs must hold at least one child here, or indexing fails.
 		childSatiety = parentAbility.childs[0].GetAbility<Satiety>();

@@ -87,7 +87,7 @@ public class MakeChildAbility : ActiveAbility
         PlayerPrefs.SetInt("grownChildsCount", 0);
     }
 
-    public void UncheckItem(GameObject item)
+    public override void UncheckItem(GameObject item)
     {
         RemoveActivator(item);
     }

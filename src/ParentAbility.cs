@@ -42,6 +42,7 @@ public class ParentAbility : Ability
         for (int i = 0; i < childsCount; i++)
         {
             var child = SpawnChild();
+            childs.Add(child);
             child.animal.transform.position = child.animal.transform.position.RandomizeXZ(1);
         }
 
@@ -78,6 +79,8 @@ public class ParentAbility : Ability
     public void OnChildBorn(ChildAbility child)
     {
         childs.Add(child);
+        PlayerPrefs.SetInt("childsCount", childs.Count);
+        child.GetAbility<AgeAbility>().Grew += OnChildGrow;
 
         var health = child.GetAbility<Health>();
         health.Death += OnChildDies;
@@ -90,6 +93,7 @@ public class ParentAbility : Ability
         {
             makeChildAbility.RemoveDeactivator(child);
             childs.Remove(child);
+            PlayerPrefs.SetInt("childsCount", childs.Count);
         }
 
         if (childs.Count == 0)
@@ -103,6 +107,7 @@ public class ParentAbility : Ability
     {
         var child = ageAbility.GetAbility<ChildAbility>();
         childs.Remove(child);
+        PlayerPrefs.SetInt("childsCount", childs.Count);
         var grownChild = new GrownChild(child, child.animal.transform.position);
         grownChilds.Add(grownChild);
 
@@ -159,11 +164,13 @@ public class ParentAbility : Ability
             var ally = child.GetAbility<AllyAbility>();
             if (ally != null && !grownChilds.Exists(o => o.child == child))
             {
+                ally.ForceStart();
                 ally.SetAlly(animal);
                 getAllysAbility.allies.Add(ally);
             }
         }
         childs.Clear();
+        PlayerPrefs.SetInt("childsCount", childs.Count);
     }
 
     private ChildAbility SpawnChild()
