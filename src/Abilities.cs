@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Steers the animal's MoveAbility to target: turns toward it and goes forward until near it.
+/// Steers the animal's MoveAbility to target: turns toward it and, facing it, goes forward until near it.
 /// With needToLookAtTarget it keeps facing the target when near.
 /// </summary>
 public class PathFindAbility : PassiveAbility
@@ -17,14 +17,11 @@ public class PathFindAbility : PassiveAbility
 		base.Act();
 		Vector3 toTarget = target ? (target.position - animal.transform.position).XZ() : Vector3.zero;
 		bool far = toTarget.magnitude > stopDistance;
-		float turn = 0;
-		if (far || needToLookAtTarget)
-		{
-			Vector3 forward = animal.transform.forward.XZ();
-			float side = Vector3.Cross(forward, toTarget).y < 0 ? -1 : 1;
-			turn = side * Mathf.Clamp(Vector3.Angle(forward, toTarget) / 45, 0, 1);
-		}
-		GetAbility<MoveAbility>().moveDirection = new Vector3(turn, 0, far ? 1 : 0);
+		Vector3 forward = animal.transform.forward.XZ();
+		float angle = Vector3.Angle(forward, toTarget);
+		float side = Vector3.Cross(forward, toTarget).y < 0 ? -1 : 1;
+		float turn = far || needToLookAtTarget ? side * Mathf.Clamp(angle / 10, 0, 1) : 0;
+		GetAbility<MoveAbility>().moveDirection = new Vector3(turn, 0, far && angle < 45 ? 1 : 0);
 	}
 }
 
