@@ -62,9 +62,9 @@ public abstract class World : IDisposable
 	}
 
 	// A bot that follows a path: PathFind, Peaceful and Move, with a trigger and health.
-	protected static Bot Walker(string name, float z, Animal.Side side, out PlayerTriggerCollider trigger)
+	protected static Bot Walker(string name, float z, Animal.Side side, out PlayerTriggerCollider trigger, GameObject body = null)
 	{
-		Bot bot = Body<Bot>(name, z, side);
+		Bot bot = Builder.Animal<Bot>(body ?? new GameObject(name), new Vector3(0, 0, z), side);
 		trigger = Builder.Trigger(bot, 1);
 		Add<PathFindAbility>(bot);
 		Add<PeacefulAbility>(bot);
