@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 /// <summary>
 /// Something to eat: size units, of which eaten are gone. Tagged "specialFood" it is special.
@@ -47,32 +46,5 @@ public class Food : MonoBehaviour
 			Destroy(gameObject);
 		}
 		return bite;
-	}
-}
-
-/// <summary>
-/// Keeps the objects in its trigger and tells its itemCheckers of each that enters or leaves.
-/// </summary>
-public class PlayerTriggerCollider : MonoBehaviour
-{
-	public List<GameObject> collidedObjects = new List<GameObject>();
-	public List<Ability> itemCheckers = new List<Ability>();
-
-	void OnTriggerEnter(Collider other)
-	{
-		collidedObjects.Add(other.gameObject);
-		foreach (Ability checker in itemCheckers.ToArray())
-		{
-			checker.CheckItem(other.gameObject);
-		}
-	}
-
-	void OnTriggerExit(Collider other)
-	{
-		collidedObjects.Remove(other.gameObject);
-		foreach (Ability checker in itemCheckers.ToArray())
-		{
-			checker.UncheckItem(other.gameObject);
-		}
 	}
 }
