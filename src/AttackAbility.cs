@@ -74,6 +74,10 @@ public class AttackAbility : ActiveAbility
     public override void Act()
     {
         base.Act();
+        if (!CheckEndurance())
+        {
+            return;
+        }
 
         foreach (GameObject coll in trigger.collidedObjects)
         {
@@ -159,7 +163,7 @@ public class AttackAbility : ActiveAbility
 
         if (endurance != null)
         {
-            endurance.Change(-5);
+            endurance.Change(-enduranceCost);
         }
     }
 

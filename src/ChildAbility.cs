@@ -64,6 +64,7 @@ public class ChildAbility : PassiveAbility
 	protected override void OnDeactivate ()
 	{
 		base.OnDeactivate ();
+		peacefulAbility.RemoveDeactivator (this);
 		allyAbility.RemoveDeactivator (this);
 	}
 

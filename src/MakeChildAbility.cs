@@ -177,6 +177,8 @@ public class MakeChildAbility : ActiveAbility
         if (female != null)
         {
             getAllysAbility.allies.Remove(female);
+            female.GetAbility<MoveAbility>().RemoveDeactivator(this);
+            female.RemoveDeactivator(this);
         }
 
         if (Done != null)

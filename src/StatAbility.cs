@@ -22,12 +22,12 @@ public class StatAbility : PassiveAbility
         {
             if (!inMenu)
             {
-                if (value < this.lowValue && this.value >= this.lowValue)
+                if (value < this.lowValue * maxValue && this.value >= this.lowValue * maxValue)
                 {
 
                     OnLowValue();
                 }
-                else if (value > this.lowValue && this.value <= lowValue)
+                else if (value > this.lowValue * maxValue && this.value <= lowValue * maxValue)
                 {
                     OnNormalValue();
                 }

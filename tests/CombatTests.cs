@@ -39,13 +39,18 @@ public class CombatTests : World
 		Wake(player, deer);
 		Scene.Step();
 
+		attack.enduranceCost = 8;
+		endurance.Value = 7;
+		attack.Act();
+		Assert.Equal((10f, 0f), (deer.GetAbility<Health>().Value, move.delay));
+		endurance.Value = 100;
 		attack.Act();
 		Assert.Equal(0, deer.GetAbility<Health>().Value);
 		Assert.Equal((25, 1), (LANRIDOR.GameManager.Instance.money, Mission.Count(TaskType.KillPeacefulAnimal)));
 		Assert.Equal("food", deer.gameObject.tag);
 		Assert.Equal(deer.GetComponent<Food>(), eat.food);
 		Assert.True(grab.active);
-		Assert.Equal((1f, 0.3f, 95f), (player.animator.GetFloat("attack"), move.delay, endurance.Value));
+		Assert.Equal((1f, 0.3f, 92f), (player.animator.GetFloat("attack"), move.delay, endurance.Value));
 
 		eat.Act();
 		Scene.Run(1.5f);

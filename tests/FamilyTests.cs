@@ -101,6 +101,7 @@ public class FamilyTests : World
 			Assert.True(Vector3.Distance(player.transform.position, child.transform.position) < 1.5f);
 		}
 		Assert.DoesNotContain(female, allies.allies);
+		Assert.True(female.GetAbility<MoveAbility>().active);
 		Assert.Empty(make.activators);
 		make.AddActivator(this);
 		Assert.False(make.active);
@@ -166,6 +167,9 @@ public class FamilyTests : World
 		Assert.NotEqual(first, target.position);
 		Vector3 offset = target.position - home.transform.position;
 		Assert.True(Mathf.Abs(offset.x) <= 0.5f && Mathf.Abs(offset.z) <= 0.5f);
+
+		child.AddDeactivator(this);
+		Assert.True(child.GetAbility<PeacefulAbility>().active);
 	}
 
 	[Fact]

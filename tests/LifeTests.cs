@@ -61,11 +61,10 @@ public class LifeTests : World
 	public void StatValueStaysInRangeAndReportsCrossingLowValue()
 	{
 		Probe stat = Add<Probe>(player);
-		stat.lowValue = 50;
 		Wake(player);
 		Scene.Step();
 
-		stat.Value = 10;
+		stat.Value = 20;
 		stat.Value = 5;
 		Assert.Equal((1, 0), (stat.lows, stat.normals));
 		Assert.Equal(0.05f, stat.statBar.fillAmount, 3);
