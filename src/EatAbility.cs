@@ -38,7 +38,6 @@ public class EatAbility: ActiveAbility {
         if (food != null && isEating) {
             animal.animator.SetTrigger("eating");
 
-            var prevProgress = food.progress;
             var eatenPerSecond = food.Eat(this, eatSpeed * Time.deltaTime);
             
             // Food is checked again after Eat, because Eat receives this ability and the field can

@@ -113,7 +113,7 @@ public class MakeChildAbility : ActiveAbility
         {
             animalTransform.position = home.pointMale.position;
         }
-        animalTransform.LookAt(((Component)female).transform.position.XZ(animalTransform.position));
+        animalTransform.LookAt(female.transform.position.XZ(animalTransform.position));
         moveAbility.AddDeactivator(this);
         female.GetAbility<MoveAbility>().AddDeactivator(this);
         female.AddDeactivator(this);
