@@ -38,23 +38,23 @@ public class EatAbility: ActiveAbility {
         if (food != null && isEating) {
             animal.animator.SetTrigger("eating");
 
-            var eatenPerSecond = food.Eat(this, eatSpeed * Time.deltaTime);
+            var eaten = food.Eat(this, eatSpeed * Time.deltaTime);
             
             // Food is checked again after Eat, because Eat receives this ability and the field can
             // be cleared while eating.
-            if (food != null && eatenPerSecond > 0) {
+            if (food != null && eaten > 0) {
                 UIController.Instance.ShowProgress(buttonSprite, food.progress, 1, false);
                 if (health != null && !food.isSpecial) {
-                    health.Value += eatenPerSecond*food.healthRestore;
+                    health.Value += eaten*food.healthRestore;
                 }
                 if (quicksilver != null && food.isSpecial) {
                     // Each unit eaten adds 34% of the maximum, so about three units fill it.
-                    quicksilver.Value += eatenPerSecond*quicksilver.maxValue*0.34f;
+                    quicksilver.Value += eaten*quicksilver.maxValue*0.34f;
                 }
                 if (satiety != null && !food.isSpecial) {
                     // satietyRestore is a percentage of the maximum. For example, 0.5 eaten × 20 ×
                     // 0.01 × 100 max gives 10.
-                    var satietyRestore = eatenPerSecond * food.satietyRestore * 0.01f * satiety.maxValue;
+                    var satietyRestore = eaten * food.satietyRestore * 0.01f * satiety.maxValue;
                     satiety.Value += satietyRestore;
                 }
             }

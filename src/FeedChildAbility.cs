@@ -80,9 +80,9 @@ public class FeedChildAbility: ActiveAbility {
     
 	public override bool CheckItem(GameObject item) {
 		// item must not be null. Only animals with an active ChildAbility are accepted.
-		var childAbility = item.GetComponent<Animal>();
-		if (childAbility != null) {
-			var child = childAbility.GetAbility<ChildAbility>();
+		var childAnimal = item.GetComponent<Animal>();
+		if (childAnimal != null) {
+			var child = childAnimal.GetAbility<ChildAbility>();
 			if (child != null && child.active)
 			{
 				AddActivator(item);
